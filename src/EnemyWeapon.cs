@@ -50,7 +50,7 @@ public class EnemyWeapon : MonoBehaviour
     public void Shoot()
     {
         // The shot aims at the player from where the enemy stands at that moment.
-        Instantiate(projPrefab, transform.position, Quaternion.identity).GetComponent<Projectile>().direction = (script.player.transform.position - script.tr.position).normalized;
+        Instantiate(projPrefab, transform.position, Quaternion.identity).GetComponent<BulletScript>().direction = (script.player.transform.position - script.tr.position).normalized;
         foreach (var item in animator)
         {
             item.Play("attack");

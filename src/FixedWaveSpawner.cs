@@ -104,9 +104,8 @@ public class FixedWaveSpawner : MonoBehaviour
             leftToSpawn = count > 0;
             isSpawning = leftToSpawn;
 
-            // The int Random.Range excludes its upper bound, so the last group in the list is
-            // never picked while others remain.
-            int index = Random.Range(0, possibleGroups.Count - 1);
+            // The int Random.Range excludes its upper bound, so every group can be picked.
+            int index = Random.Range(0, possibleGroups.Count);
 
             if(possibleGroups[index].enemyCount > 0)
             {

@@ -30,8 +30,7 @@ public class HealthUIAudio : MonoBehaviour
         audioSources[audioIndex].clip = landingClips[Random.Range(0,landingClips.Length)];
         audioSources[audioIndex].Play();
         audioIndex++;
-        // The reset happens at Length - 1, so the last AudioSource is never used.
-        if (audioIndex >= audioSources.Length - 1)
+        if (audioIndex >= audioSources.Length)
             audioIndex = 0;
     }
 }

@@ -122,9 +122,8 @@ public class PlayerMove : MonoBehaviour
     {
         if(!died)
         {
-            // The slow-down curve is used only at exactly zero input; smoothed input reaches zero
-            // slowly.
-            float accel = input.magnitude > 0 ? accelCurve.Evaluate(acceleration) : deccelCurve.Evaluate(acceleration);
+            // The slow-down curve takes over under Update's 0.2 deadzone.
+            float accel = input.magnitude > 0.2f ? accelCurve.Evaluate(acceleration) : deccelCurve.Evaluate(acceleration);
             rb.velocity = new Vector3(direction.x, 0, direction.y) * moveSpeed * accel * moveMult;
         }
         else

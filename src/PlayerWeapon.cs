@@ -153,7 +153,7 @@ public class PlayerWeapon : MonoBehaviour
     /// <summary>
     /// Each of the six slots rolls every type on its own. The roll is 0..100 inclusive, so chance
     /// 30 passes 31 times in 101, and even chance 0 passes 1 time in 101. One passing type is
-    /// picked uniformly, or Normal if none pass. Each reload costs reloadCost health.
+    /// picked uniformly, or Bullet if none pass. Each reload costs reloadCost health.
     /// </summary>
     public void PopulateHand()
     {
@@ -161,7 +161,7 @@ public class PlayerWeapon : MonoBehaviour
         hand = new List<BulletType>();
         for (int i = 0; i < 6; i++)
         {
-            BulletType pickedBullet = BulletType.Normal;
+            BulletType pickedBullet = BulletType.Bullet;
             List<BulletType> generatedBullets = new List<BulletType>();
 
             //iterate through the list of weapon
