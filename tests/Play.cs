@@ -49,9 +49,10 @@ static class Play
     /// <summary>An enemy of the spawner's list (0 ranged, 1 melee) made where it is wanted.</summary>
     public static EnemyScript Enemy(int kind, float x, float z)
     {
-        return Object.Instantiate(enemies[kind], new Vector3(x, 1, z), Quaternion.identity).GetComponent<EnemyScript>();
+        return Object.Instantiate(EnemyPrefab(kind), new Vector3(x, 1, z), Quaternion.identity).GetComponent<EnemyScript>();
     }
 
+    public static GameObject EnemyPrefab(int kind) => enemies[kind];
     static GameObject[] enemies;
 
     public static void Hand(params BulletType[] hand) => Weapon.hand = hand.ToList();
