@@ -23,7 +23,9 @@ static class Play
         Title(seed);
         Run("click Play", "wait 0.05");
         enemies = Find<FixedWaveSpawner>().enemyPrefabs;
-        if (quiet) Object.Destroy(Find<FixedWaveSpawner>().gameObject);
+        if (!quiet) return;
+        Object.Destroy(Find<FixedWaveSpawner>().gameObject);
+        foreach (var effect in Get<System.Collections.Generic.List<ChanceAffect>>(Find<RouletteTable>(), "effects")) effect.additionalSpawn.Clear();
     }
 
     public static string Run(params string[] lines) => string.Concat(lines.Select(Host.Command));
