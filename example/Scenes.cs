@@ -132,7 +132,7 @@ public static class Scenes
         if (projectile != null)
             Add<EnemyWeapon>(go, ("delayRange", new Vector2(2, 3)), ("projPrefab", projectile), ("animator", anim));
         else
-            Add<EnemyMelee>(go, ("delayRange", new Vector2(1, 1.5f)), ("meleeRange", 2.5f), ("damage", 1), ("animator", anim));
+            Add<EnemyMelee>(go, ("delayRange", new Vector2(1.5f, 2)), ("meleeRange", 2.5f), ("damage", 1), ("animator", anim));
         return Engine.Prefab(go);
     }
 
@@ -209,7 +209,7 @@ public static class Scenes
         var pivot = Obj("Guns", player.transform);
         pivot.transform.localRotation = Quaternion.AngleAxis(90, Vector3.up);
         var guns = new[] { Obj("Gun L", pivot.transform).AddComponent<Animator>(), Obj("Gun R", pivot.transform).AddComponent<Animator>() };
-        var shootPos = Obj("ShootPos", guns[0].transform, 0, 0, 0.6f);
+        var shootPos = Obj("ShootPos", guns[0].transform, 0, 0, 0.3f);
         BulletChance Chance(BulletType type, int chance, Color color, int damage, float speed, float life, float radius = 0) => new BulletChance
         {
             type = type, chance = chance, color = color, model = Blank(type + " Model"),
@@ -226,7 +226,7 @@ public static class Scenes
                 Chance(BulletType.Boomerang, 15, new Color(0.2f, 1, 0.3f), 1, 15, 2),
                 Chance(BulletType.Nuke, 3, Color.red, 5, 10, 2, 10),
             }),
-            ("fixedFireRate", 0.3f), ("fixedReloadTime", 1f), ("ammoUI", ammoStack), ("guns", guns), ("gunRadius", 1.5f),
+            ("fixedFireRate", 0.3f), ("fixedReloadTime", 1f), ("ammoUI", ammoStack), ("guns", guns), ("gunRadius", 1f),
             ("shootPos", shootPos.transform), ("reloadCost", 1), ("reloadVisual", reloadBar));
         Add<PlayerMove>(player, ("moveSpeed", 8f), ("accelCurve", Linear(0, 0, 1, 1)), ("deccelCurve", Linear(0, 0, 1, 1)),
             ("acceldeccelSpeed", new Vector2(4, 3)), ("move", Ref(Move)), ("art", art.gameObject), ("animator", animator), ("timeToDie", 2f));

@@ -44,9 +44,10 @@ public class BulletTests
         var a = Enemy(0, 7, 3);
         var b = Enemy(0, 7, -3);
         var bullet = Fire(BulletType.Electrical);
+        float life = Get<float>(bullet, "lifeTime");
         Run("wait 1");
-        Assert.True(Hp(a) < 3 && Hp(b) < 3, $"{Hp(a)} {Hp(b)}");
-        Assert.True(Get<float>(bullet, "lifeTime") < 4 - 1.05f - 2 + 0.01f);
+        Assert.True(Hp(a) < 3 && Hp(b) < 3);
+        Assert.Equal(life - 1 - (6 - Hp(a) - Hp(b)), Get<float>(bullet, "lifeTime"), 0.02f);
     }
 
     [Fact]
@@ -83,6 +84,7 @@ public class BulletTests
         Assert.Equal(1, Made("Pop"));
 
         var enemy = Enemy(0, 3, 2);
+        Engine.Set(enemy, "movSpeed", 0f);
         int health = PlayerHp.Health;
         Assert.Null(Fire(BulletType.Backfire));
         Assert.Equal(health - 1, PlayerHp.Health);

@@ -85,7 +85,7 @@ public class EnemyTests
         Run("wait 1");
         int health = PlayerHp.Health;
         var enemy = Enemy(1, 1.5f, 0);
-        Run("wait 1.6");
+        Run("wait 2.1");
         Assert.Equal(EnemyScript.EnemyState.Attacking, enemy.state);
         Assert.Equal(health - 1, PlayerHp.Health);
         Assert.Equal("attack", Get<Animator[]>(enemy, "animator")[0].state);

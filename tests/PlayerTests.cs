@@ -39,7 +39,7 @@ public class PlayerTests
         Run("aim 0 1", "wait 0.5");
         foreach (var gun in Get<Animator[]>(Weapon, "guns"))
         {
-            Near(Player.transform.position + new Vector3(0, 0, 1.5f), gun.transform.position);
+            Near(Player.transform.position + new Vector3(0, 0, 1), gun.transform.position);
             Near(Vector3.forward, gun.transform.forward);
         }
         Near(Player.transform.position + new Vector3(0, 0, 3), Find<LookaheadPosition>().transform.position);
