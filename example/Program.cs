@@ -96,6 +96,7 @@ public static class Host
         var tutorial = UnityEngine.Object.FindObjectsOfType<Image>().FirstOrDefault(i => i.name == "TutorialImage");
         if (tutorial != null) s.Append($"tutorial alpha {tutorial.color.a:0.00}, time scale {Time.timeScale:0.00}\n");
         s.Append($"sounds: {string.Join(", ", Engine.Sounds)}\n");
+        if (Engine.Errors > 0) s.Append($"errors: {Engine.Errors}\n");
         Engine.Sounds.Clear();
         return s.ToString();
     }

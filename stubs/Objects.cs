@@ -76,7 +76,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => components.Where(c => c.Alive).OfType<T>().FirstOrDefault();
         public T[] GetComponents<T>() => components.Where(c => c.Alive).OfType<T>().ToArray();
-        public T GetComponentInChildren<T>() => GetComponent<T>() is T t && t != null ? t : transform.children.Select(c => c.gameObject.GetComponentInChildren<T>()).FirstOrDefault(x => x != null);
         public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
 
         public void SendMessage(string methodName)
@@ -172,7 +171,6 @@ namespace UnityEngine
         }
 
         public Vector3 forward => rotation * Vector3.forward;
-        public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
     }
 

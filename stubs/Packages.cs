@@ -132,7 +132,7 @@ namespace Cinemachine
 
     public class CinemachineVirtualCamera : MonoBehaviour
     {
-        public Transform Follow, LookAt;
+        public Transform Follow;
         [SerializeField] private CinemachineComponentBase body;
 
         public T AddCinemachineComponent<T>() where T : CinemachineComponentBase

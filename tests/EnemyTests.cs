@@ -114,6 +114,7 @@ public class EnemyTests
         Assert.Equal(1, ends);
         Run("wait 6");
         Assert.Equal("Wave 2", Scenes.WaveName);
+        Assert.Equal(0, Engine.Errors);
     }
 
     [Fact]
