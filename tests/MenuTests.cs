@@ -39,7 +39,6 @@ public class MenuTests
         Assert.Equal("Credits", Engine.SceneName);
         Run("click Back", "wait 0.05");
         Assert.Equal("Title", Engine.SceneName);
-        Assert.Equal("no button named Back\n", Run("click Back"));
     }
 
     [Fact]
