@@ -74,26 +74,26 @@ public static class Host
         var s = new StringBuilder($"== {Engine.SceneName}  t={Time.time:0.00}s\n");
         foreach (var label in Engine.Find<TMP_Text>()) s.Append($"label {label.name}: \"{label.text}\"\n");
         foreach (var button in Engine.Find<Glowscript>()) s.Append($"button {button.name}{(button.dot.activeSelf ? " (dot)" : "")}\n");
-        var player = UnityEngine.Object.FindObjectOfType<PlayerMove>();
+        var player = Engine.Find<PlayerMove>().FirstOrDefault();
         if (player != null)
         {
             var weapon = player.GetComponent<PlayerWeapon>();
             s.Append($"player {player.transform.position} health {player.GetComponent<HealthScript>().Health}\n");
             s.Append($"hand: {string.Join(", ", weapon.hand)}\n");
-            var bar = UnityEngine.Object.FindObjectsOfType<Image>().FirstOrDefault(i => i.name == "ReloadBar");
+            var bar = Engine.Find<Image>().FirstOrDefault(i => i.name == "ReloadBar");
             if (bar != null) s.Append($"reload bar {bar.fillAmount:0.00}\n");
         }
-        foreach (var stack in Engine.Find<HealthUIManager>()) s.Append($"{stack.name}: {stack.chips.Count(c => c != null)} chips\n");
+        foreach (var stack in Engine.Find<HealthUIManager>()) s.Append($"{stack.name}: {stack.chips.Count} chips\n");
         if (Engine.SceneName == "Game") s.Append($"wave: {Scenes.WaveName}\n");
         foreach (var enemy in Engine.Find<EnemyScript>())
             s.Append($"enemy {enemy.name.Replace("(Clone)", "")} {enemy.transform.position} {enemy.state} health {enemy.GetComponent<HealthScript>().Health}\n");
         foreach (var bullet in Engine.Find<BulletScript>()) s.Append($"bullet {bullet.type} {bullet.transform.position}\n");
         var cams = Engine.Find<CinemachineVirtualCamera>().Where(c => c.enabled).ToList();
         if (cams.Count > 0) s.Append($"cameras: {string.Join(", ", cams.Select(c => c.name))}\n");
-        var transposer = Engine.Find<CinemachineVirtualCamera>().Select(c => c.GetCinemachineComponent<CinemachineTransposer>()).FirstOrDefault(t => t != null);
+        var transposer = Engine.Find<CinemachineTransposer>().FirstOrDefault();
         if (transposer != null) s.Append($"zoom {transposer.m_FollowOffset.magnitude:0.00}\n");
         if (cams.Count > 0 && CinemachineImpulseSource.LastImpulse is Vector3 impulse) s.Append($"impulse {impulse}\n");
-        var tutorial = UnityEngine.Object.FindObjectsOfType<Image>().FirstOrDefault(i => i.name == "TutorialImage");
+        var tutorial = Engine.Find<Image>().FirstOrDefault(i => i.name == "TutorialImage");
         if (tutorial != null) s.Append($"tutorial alpha {tutorial.color.a:0.00}, time scale {Time.timeScale:0.00}\n");
         s.Append($"sounds: {string.Join(", ", Engine.Sounds)}\n");
         if (Engine.Errors > 0) s.Append($"errors: {Engine.Errors}\n");

@@ -53,7 +53,6 @@ namespace UnityEngine
         }
 
         public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        internal override bool Alive => !destroyed;
 
         public void SetActive(bool value)
         {
