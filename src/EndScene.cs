@@ -97,16 +97,18 @@ public class EndScene : MonoBehaviour
             }
             phase++;
         }
-        // The factor ignores deltaTime, and Lerp clamps it to 1, so with normalizeScale at or
-        // below 1 the labels snap back to normal size in one frame.
-        time.transform.localScale = Vector3.Lerp(time.transform.localScale, Vector3.one, 1f / normalizeScale);
-        health.transform.localScale = Vector3.Lerp(health.transform.localScale, Vector3.one, 1f / normalizeScale);
+        // Counted down before the values below, so a phase's last value uses a timer at or below
+        // zero and lands on the full run value.
+        timer -= Time.deltaTime;
+        // The labels ease back to normal size over about normalizeScale seconds.
+        time.transform.localScale = Vector3.Lerp(time.transform.localScale, Vector3.one, Time.deltaTime / normalizeScale);
+        health.transform.localScale = Vector3.Lerp(health.transform.localScale, Vector3.one, Time.deltaTime / normalizeScale);
 
-        kills.transform.localScale = Vector3.Lerp(kills.transform.localScale, Vector3.one, 1f / normalizeScale);          
+        kills.transform.localScale = Vector3.Lerp(kills.transform.localScale, Vector3.one, Time.deltaTime / normalizeScale);          
 
         if (phase > 2)
         {
-            score.transform.localScale = Vector3.Lerp(score.transform.localScale, Vector3.one, 1f / normalizeScale);
+            score.transform.localScale = Vector3.Lerp(score.transform.localScale, Vector3.one, Time.deltaTime / normalizeScale);
         }
         float val = 0;
         if (phase == 0)
@@ -143,6 +145,5 @@ public class EndScene : MonoBehaviour
         health.text = "+ " + Mathf.RoundToInt(healthNumb).ToString() + "$";
         kills.text = "X " + Mathf.RoundToInt(killsNumb).ToString();
         score.text = "" + Mathf.RoundToInt(scoreNumb).ToString();        
-        timer -= Time.deltaTime;
     }
 }

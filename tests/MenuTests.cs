@@ -27,6 +27,14 @@ public class MenuTests
         Assert.Contains("label Score: \"22\"", show);
         Run("click Restart", "wait 0.05");
         Assert.Equal("Title", Engine.SceneName);
+
+        // Each phase lands on the full figure, not one frame short of it.
+        PlayerRunData.secondsAlive = 1000; PlayerRunData.enemiesKilled = 50;
+        PlayerRunData.EndRun();
+        show = Run("wait 4", "show");
+        Assert.Contains("label Time: \"+ 1000s\"", show);
+        Assert.Contains("label Kills: \"X 50\"", show);
+        Assert.Contains("label Score: \"51000\"", show);
     }
 
     [Fact]
