@@ -13,9 +13,17 @@ public class CameraSwap : MonoBehaviour
     private void OnEnable()
     {
         // StartSpin passes a float that the swap ignores.
-        RouletteTable.StartSpin += ((System.Single _) => SwapCamToRoulette());
+        RouletteTable.StartSpin += OnStartSpin;
         RouletteTable.EndSpin += SwapCamToPlayer;
     }
+
+    private void OnDisable()
+    {
+        RouletteTable.StartSpin -= OnStartSpin;
+        RouletteTable.EndSpin -= SwapCamToPlayer;
+    }
+
+    private void OnStartSpin(float _) => SwapCamToRoulette();
 
     public void SwapCamToRoulette()
     {

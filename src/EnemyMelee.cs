@@ -17,8 +17,15 @@ public class EnemyMelee : MonoBehaviour
         script = GetComponent<EnemyScript>();
         timer = Random.Range(delayRange.x, delayRange.y);
         // The roulette multiplier takes effect only when the next delay is rolled.
-        RouletteTable.EffectChoosen += delegate (ChanceAffect affect) { fireRateMult = affect.enemyRateMult; };
+        RouletteTable.EffectChoosen += SetFireRate;
     }
+
+    private void OnDisable()
+    {
+        RouletteTable.EffectChoosen -= SetFireRate;
+    }
+
+    private void SetFireRate(ChanceAffect affect) { fireRateMult = affect.enemyRateMult; }
 
     // Update is called once per frame
     void Update()

@@ -81,10 +81,7 @@ public class EnemyScript : MonoBehaviour
 
         // Stores the enemy speed multiplier from the chosen roulette effect; it stays 1 until an
         // effect fires.
-        RouletteTable.EffectChoosen += affect =>
-        {
-            moveMult = affect.enemyMove;
-        };
+        RouletteTable.EffectChoosen += SetMoveMult;
 
         hp.Hurt += _ =>
         {
@@ -112,6 +109,16 @@ public class EnemyScript : MonoBehaviour
             mt.material = mat;
             mt.sharedMaterial.SetColor("_OutlineColor", outlineCol);
         }
+    }
+
+    private void OnDisable()
+    {
+        RouletteTable.EffectChoosen -= SetMoveMult;
+    }
+
+    private void SetMoveMult(ChanceAffect affect)
+    {
+        moveMult = affect.enemyMove;
     }
 
     private void Start()

@@ -23,10 +23,15 @@ public class EnemyWeapon : MonoBehaviour
         // A random first delay keeps enemies that spawn together from firing in sync.
         timer = Random.Range(delayRange.x, delayRange.y);
 
-        RouletteTable.EffectChoosen += affect =>
-        {
-            fireRateMult = affect.enemyRateMult;
-        };
+        RouletteTable.EffectChoosen += SetFireRate;
+    }
+    private void OnDisable()
+    {
+        RouletteTable.EffectChoosen -= SetFireRate;
+    }
+    private void SetFireRate(ChanceAffect affect)
+    {
+        fireRateMult = affect.enemyRateMult;
     }
     private void Update()
     {

@@ -47,11 +47,7 @@ public class PlayerMove : MonoBehaviour
         // Enables the whole action asset, not only the move action.
         move.asset.Enable();
         
-        RouletteTable.EffectChoosen += affect =>
-        {
-            GetComponent<HealthScript>().addMult = affect.healthAddMult;
-            moveMult = affect.playerMove;
-        };
+        RouletteTable.EffectChoosen += ApplyEffect;
 
         hp.Hurt += camShake.GenerateImpulse;
 
@@ -73,6 +69,15 @@ public class PlayerMove : MonoBehaviour
         };
 
         tr = transform;
+    }
+    private void OnDisable()
+    {
+        RouletteTable.EffectChoosen -= ApplyEffect;
+    }
+    private void ApplyEffect(ChanceAffect affect)
+    {
+        GetComponent<HealthScript>().addMult = affect.healthAddMult;
+        moveMult = affect.playerMove;
     }
     private void Start()
     {

@@ -59,11 +59,18 @@ public class PlayerWeapon : MonoBehaviour
         PopulateHand();
         // The chosen modifier scales both the shot delay and the reload time, and its per-type
         // odds are used in PopulateHand.
-        RouletteTable.EffectChoosen += affect =>
-        {
-            fireRateMult = affect.playerRateMult;
-            affector = affect;
-        };
+        RouletteTable.EffectChoosen += ApplyEffect;
+    }
+
+    private void OnDisable()
+    {
+        RouletteTable.EffectChoosen -= ApplyEffect;
+    }
+
+    private void ApplyEffect(ChanceAffect affect)
+    {
+        fireRateMult = affect.playerRateMult;
+        affector = affect;
     }
 
     private void Awake()

@@ -83,15 +83,8 @@ public class RouletteTable : MonoBehaviour
     {
         PopulateSlots();
         // Slots are rerolled and spun at each wave end. appliedEffects resets at each wave start.
-        FixedWaveSpawner.EndWave += _ =>
-        {
-            PopulateSlots();
-            RunChance();
-        };
-        FixedWaveSpawner.StartWave += _ =>
-        {
-            appliedEffects = new List<ChanceAffect>();
-        };
+        FixedWaveSpawner.EndWave += OnEndWave;
+        FixedWaveSpawner.StartWave += OnStartWave;
         EffectChoosen += affect =>
         {
             // Each chosen effect spawns its extra enemy groups right away through the scene's wave
@@ -106,16 +99,27 @@ public class RouletteTable : MonoBehaviour
             }
         };
     }
+    private void OnEndWave(bool _)
+    {
+        PopulateSlots();
+        RunChance();
+    }
+    private void OnStartWave(FixedWaveSpawner.Wave _)
+    {
+        appliedEffects = new List<ChanceAffect>();
+    }
     private void Start()
     {
         angle = 0;
     }
     /// <summary>
-    /// Clears the static events for every subscriber, including other classes' handlers, so none
-    /// outlive this table.
+    /// Leaves the spawner's events, and clears its own static events for every subscriber,
+    /// including other classes' handlers, so none outlive this table.
     /// </summary>
     private void OnDisable()
     {
+        FixedWaveSpawner.EndWave -= OnEndWave;
+        FixedWaveSpawner.StartWave -= OnStartWave;
         EffectChoosen = null;
         StartSpin = null;
         EndSpin = null;

@@ -112,6 +112,8 @@ public class EnemyTests
         foreach (var e in enemies) Hp(e).Health = 0;
         Run("wait 1");
         Assert.Equal(1, ends);
+        // The dead enemies have left the roulette's event.
+        Assert.DoesNotContain(RouletteTable.EffectChoosen.GetInvocationList(), d => d.Target is Object o && !o);
         Run("wait 6");
         Assert.Equal("Wave 2", Scenes.WaveName);
         Assert.Equal(0, Engine.Errors);

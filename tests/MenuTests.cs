@@ -35,6 +35,10 @@ public class MenuTests
         Assert.Contains("label Time: \"+ 1000s\"", show);
         Assert.Contains("label Kills: \"X 50\"", show);
         Assert.Contains("label Score: \"51000\"", show);
+
+        // A second run: the first run's table has left the spawner's events.
+        Run("click Restart", "wait 0.05", "click Play", "wait 0.05");
+        Assert.Single(FixedWaveSpawner.EndWave.GetInvocationList(), d => d.Target is RouletteTable);
     }
 
     [Fact]

@@ -88,6 +88,12 @@ public class PlayerTests
         // The chips show each type's model, bottom chip first.
         for (int i = 0; i < 6; i++)
             Assert.StartsWith(Weapon.hand[i] + " Model", chips[5 - i].transform.GetChild(1).name);
+        // Enabling the weapon again reloads, and it keeps one handler on the roulette's event.
+        int handlers = RouletteTable.EffectChoosen.GetInvocationList().Length;
+        Weapon.enabled = false;
+        Weapon.enabled = true;
+        Assert.Equal(health - 2, PlayerHp.Health);
+        Assert.Equal(handlers, RouletteTable.EffectChoosen.GetInvocationList().Length);
     }
 
     [Fact]
