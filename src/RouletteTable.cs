@@ -168,7 +168,7 @@ public class RouletteTable : MonoBehaviour
         float degree = (angle + degreesPerItem * .5f) * Mathf.Deg2Rad;
         Vector3 pos = new Vector3(
             Mathf.Sin(degree) * radius,
-            ball.transform.position.y,
+            ball.transform.position.y - transform.position.y,
             Mathf.Cos(degree) * radius
             );
         ball.transform.position = transform.position + pos;

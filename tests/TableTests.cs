@@ -56,6 +56,11 @@ public class TableTests
         var glows = Get<List<RouletteTable.TwoMeshRenderer>>(table, "slots").Select(s => s.glow.gameObject.activeSelf).ToArray();
         Assert.Equal(new[] { false, true, false, false, false, false, false, false }, glows);
         Assert.Equal(slots[1].color, Get<List<RouletteTable.TwoMeshRenderer>>(table, "slots")[1].glow.material.GetColor("_Color"));
+
+        // On a raised table the ball rests at ballDefaultY above it.
+        table.transform.position += Vector3.up * 5;
+        Run("wait 1");
+        Assert.Equal(5.5f, Get<GameObject>(table, "ball").transform.position.y, 2);
     }
 
     [Fact]
