@@ -64,6 +64,7 @@ public class FixedWaveSpawner : MonoBehaviour
                 // true only before the first wave.
                 EndWave?.Invoke(firstTime);
 
+                GenerateWave();
                 if (currentWaveIndex == waves.Count)
                 {
                     WinGame?.Invoke();
@@ -74,7 +75,6 @@ public class FixedWaveSpawner : MonoBehaviour
 
                 firstTime = false;
 
-                GenerateWave();
                 StartWave?.Invoke(waves[currentWaveIndex]);
                 StartCoroutine(SpawnWave(waves[currentWaveIndex]));
                 currentWaveIndex++;

@@ -143,10 +143,22 @@ public class EnemyTests
     }
 
     [Fact]
+    public void ASpawnerWithNoAuthoredWavesStartsOnGeneratedOnes()
+    {
+        Game(quiet: true);
+        var spawner = new GameObject("Spawner").AddComponent<FixedWaveSpawner>();
+        spawner.enemyPrefabs = new[] { EnemyPrefab(0), EnemyPrefab(1) };
+        spawner.spawnPoints = new[] { Player.transform };
+        Run("wait 5.5");
+        Assert.Equal("Wave 1", Scenes.WaveName);
+    }
+
+    [Fact]
     public void AnyGroupOfAWaveCanSpawnFirst()
     {
         Game(quiet: true);
         var spawner = new GameObject("Spawner").AddComponent<FixedWaveSpawner>();
+        spawner.enemyPrefabs = new[] { EnemyPrefab(0), EnemyPrefab(1) };
         spawner.spawnPoints = new[] { Player.transform };
         var firsts = new HashSet<string>();
         for (int i = 0; i < 10; i++)
