@@ -71,8 +71,8 @@ public class HealthScript : MonoBehaviour
             else if(oldHealth != maxHealth)
                 Heal?.Invoke(Mathf.Abs(health - oldHealth));
 
-            // Death fires on every set at or below zero, not just the first.
-            if(health <= 0)
+            // Death fires on the first set at or below zero only.
+            if(health <= 0 && !died)
             {
                 if (dieSoundPrefab != null)
                     Instantiate(dieSoundPrefab, transform.position, Quaternion.identity);

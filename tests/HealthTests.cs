@@ -37,7 +37,7 @@ public class HealthTests
         hp.Health += 1;
         hp.Health = 0;
         hp.Health = -1;
-        Assert.Equal(new[] { "hurt 2", "heal 2", "hurt 21", "death", "hurt 1", "death" }, seen);
+        Assert.Equal(new[] { "hurt 2", "heal 2", "hurt 21", "death", "hurt 1" }, seen);
     }
 
     [Fact]
