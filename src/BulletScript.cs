@@ -65,6 +65,9 @@ public class BulletScript : MonoBehaviour
     void Start()
     {
         firstCollision = true;
+        // Read before the Blank and Backfire steps, so the size and fade ratios divide by the full
+        // lifetime and never by zero.
+        startLife = lifeTime;
         if (type == BulletType.Blank)
         {
             // A Blank follows the gun and is removed further down on this same frame.
@@ -90,10 +93,6 @@ public class BulletScript : MonoBehaviour
         {
             DestroyBullet();
         }
-
-        // Read after the Backfire override so the size and fade ratios use the lifetime actually
-        // in play.
-        startLife = lifeTime;
     }
 
     // Update is called once per frame
@@ -118,7 +117,8 @@ public class BulletScript : MonoBehaviour
         Color current = outlineCol;
         if(type == BulletType.Nuke)
         {
-            Material temp = new Material(outline[0].material);
+            // Recolours the copy that Start made, with no new material each frame.
+            Material temp = outline[0].sharedMaterial;
             // Sin mapped from -1..1 to a 0..1 hue, so the outline cycles through colours;
             // Time.time 0 gives hue 0.5.
             current = Color.HSVToRGB((Mathf.Sin(Time.time) + 1)/2, 1, 1);
@@ -146,7 +146,7 @@ public class BulletScript : MonoBehaviour
     private void ResetElectrical()
     {
         // A random sort key shuffles the enemies so the chain visits them in random order.
-        electricalTouch = FindObjectsOfType<EnemyScript>().OrderBy(x => Random.Range(0, Mathf.Infinity)).ToArray();
+        electricalTouch = FindObjectsOfType<EnemyScript>().OrderBy(x => Random.Range(0f, 1f)).ToArray();
         electricalIndex = 0;
     }
 
