@@ -143,18 +143,7 @@ public class EnemyTests
     }
 
     [Fact]
-    public void ASpawnerWithNoAuthoredWavesStartsOnGeneratedOnes()
-    {
-        Game(quiet: true);
-        var spawner = new GameObject("Spawner").AddComponent<FixedWaveSpawner>();
-        spawner.enemyPrefabs = new[] { EnemyPrefab(0), EnemyPrefab(1) };
-        spawner.spawnPoints = new[] { Player.transform };
-        Run("wait 5.5");
-        Assert.Equal("Wave 1", Scenes.WaveName);
-    }
-
-    [Fact]
-    public void AnyGroupOfAWaveCanSpawnFirst()
+    public void AnyGroupOfAWaveCanSpawnFirstAndASpawnerWithNoAuthoredWavesGeneratesThem()
     {
         Game(quiet: true);
         var spawner = new GameObject("Spawner").AddComponent<FixedWaveSpawner>();
@@ -178,5 +167,7 @@ public class EnemyTests
             firsts.Add(Find<EnemyScript>().name);
         }
         Assert.Equal(2, firsts.Count);
+        Run("wait 5");
+        Assert.Equal("Wave 1", Scenes.WaveName);
     }
 }
