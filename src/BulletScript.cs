@@ -82,11 +82,11 @@ public class BulletScript : MonoBehaviour
 
         // One copy of the first renderer's material is shared by this bullet's outline renderers,
         // so the colour change touches no other bullet.
-        Material temp = new Material(outline[0].material);
-        foreach (MeshRenderer temp2 in outline)
+        Material outlineMaterial = new Material(outline[0].material);
+        foreach (MeshRenderer outlineRenderer in outline)
         {
-            temp2.material = temp;
-            temp2.sharedMaterial.SetColor("_OutlineColor", outlineCol);
+            outlineRenderer.material = outlineMaterial;
+            outlineRenderer.sharedMaterial.SetColor("_OutlineColor", outlineCol);
         }
 
         if (type == BulletType.Blank)
@@ -118,14 +118,14 @@ public class BulletScript : MonoBehaviour
         if(type == BulletType.Nuke)
         {
             // Recolours the copy that Start made, with no new material each frame.
-            Material temp = outline[0].sharedMaterial;
+            Material outlineMaterial = outline[0].sharedMaterial;
             // Sin mapped from -1..1 to a 0..1 hue, so the outline cycles through colours;
             // Time.time 0 gives hue 0.5.
             current = Color.HSVToRGB((Mathf.Sin(Time.time) + 1)/2, 1, 1);
-            foreach (MeshRenderer temp2 in outline)
+            foreach (MeshRenderer outlineRenderer in outline)
             {
-                temp2.material = temp;
-                temp2.sharedMaterial.SetColor("_OutlineColor", current);
+                outlineRenderer.material = outlineMaterial;
+                outlineRenderer.sharedMaterial.SetColor("_OutlineColor", current);
             }
         }
 
@@ -309,15 +309,15 @@ public class BulletScript : MonoBehaviour
         // Hits every enemy whose position lies within explosionRadius; the player is not among
         // them.
         EnemyScript[] enemies = FindObjectsOfType<EnemyScript>();
-        foreach (var hp in enemies)
+        foreach (var enemy in enemies)
         {
-            if ((hp.transform.position - transform.position).magnitude <= explosionRadius)
+            if ((enemy.transform.position - transform.position).magnitude <= explosionRadius)
             {
-                Hurt(hp.GetComponent<HealthScript>());
+                Hurt(enemy.GetComponent<HealthScript>());
             }
         }
         Instantiate(explosionVFX, transform.position, new Quaternion());
-        Destroy(this.gameObject);
+        Destroy(gameObject);
     }
 
     public void DestroyBullet()
