@@ -105,9 +105,8 @@ public class EnemyScript : MonoBehaviour
         Material mat = new Material(outline[0].material);
         foreach (var item in outline)
         {
-            MeshRenderer mt = (MeshRenderer)item;
-            mt.material = mat;
-            mt.sharedMaterial.SetColor("_OutlineColor", outlineCol);
+            item.material = mat;
+            item.sharedMaterial.SetColor("_OutlineColor", outlineCol);
         }
     }
 
