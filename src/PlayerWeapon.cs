@@ -3,7 +3,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
-using static RouletteTable;
 
 /// <summary>
 /// Holds the six-shot hand, rolls it on reload, and fires from its front. The hand's order matches
