@@ -13,13 +13,13 @@ public class ChanceAffect
 {
     public float[] hand = new float[]
     {
-        1,      //normal
-        1,      //kickback
-        1,      //pierce
-        1,      //phase
-        1,      //homing
-        1,      //shotgun
-        1,      //nuke
+        1,      //Bullet
+        1,      //Electrical
+        1,      //Explosive
+        1,      //Blank
+        1,      //Backfire
+        1,      //Boomerang
+        1,      //Nuke
 
     };
     public Vector2 healthAddMult = Vector2.right;
@@ -73,7 +73,7 @@ public class RouletteTable : MonoBehaviour
     [SerializeField] private float ballGlowOffset;
 
     private float intensity;
-    #region RanChance();
+    #region RunChance
     private bool running;
     private float timer;
     #endregion
