@@ -11,7 +11,7 @@ using UnityEngine.UI;
 public class PlayerWeapon : MonoBehaviour
 {
     #region variables
-    private Vector2 mousePos;
+    private Vector2 aimDirection;
     [SerializeField] private InputActionReference shoot, reload, aim, aimMouseDelta;
     private bool useMouse;
 
@@ -99,15 +99,15 @@ public class PlayerWeapon : MonoBehaviour
 
         //if mouse, use mousedelta, else use normal aim
         if (useMouse)
-            mousePos += aimMouseDelta.action.ReadValue<Vector2>() * .01f;
+            aimDirection += aimMouseDelta.action.ReadValue<Vector2>() * .01f;
         else if (aim.action.ReadValue<Vector2>().magnitude > 0.1f)
-            mousePos = aim.action.ReadValue<Vector2>() * .5f;
+            aimDirection = aim.action.ReadValue<Vector2>() * .5f;
 
         // Keeps aim a unit direction, so mouse deltas only turn it. Before any input it stays
         // zero.
-        mousePos = mousePos.normalized;
+        aimDirection = aimDirection.normalized;
 
-        lookaheadRotation = Quaternion.LookRotation(new Vector3(mousePos.x, 0, mousePos.y), Vector3.up);
+        lookaheadRotation = Quaternion.LookRotation(new Vector3(aimDirection.x, 0, aimDirection.y), Vector3.up);
 
         #endregion
 
@@ -122,7 +122,7 @@ public class PlayerWeapon : MonoBehaviour
             }
             // Guns orbit on a gunRadius circle with the axes swapped. Aim (1,0) targets local (0,
             // gunYLevel, gunRadius).
-            gun.transform.localPosition = Vector3.Slerp(gun.transform.localPosition, new Vector3(mousePos.y * -gunRadius, gunYLevel, mousePos.x * gunRadius), 20f * Time.deltaTime);
+            gun.transform.localPosition = Vector3.Slerp(gun.transform.localPosition, new Vector3(aimDirection.y * -gunRadius, gunYLevel, aimDirection.x * gunRadius), 20f * Time.deltaTime);
             gun.transform.rotation = lookaheadRotation;
         }
         #endregion
@@ -204,7 +204,7 @@ public class PlayerWeapon : MonoBehaviour
         {
             var b = Instantiate(bullet, shootPos.position, new Quaternion()).GetComponent<BulletScript>();
 
-            b.direction = new Vector3(mousePos.x, 0, mousePos.y).normalized;
+            b.direction = new Vector3(aimDirection.x, 0, aimDirection.y).normalized;
             b.type = hand.First();
             b.gun = gameObject;
             sound.PlayShootWeapon();

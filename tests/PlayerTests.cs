@@ -44,8 +44,8 @@ public class PlayerTests
         }
         Near(Player.transform.position + new Vector3(0, 0, 3), Find<LookaheadPosition>().transform.position);
         Run("aim 0 0", "mouse 200 0", "wait 0.5");
-        Assert.Equal(1, Get<Vector2>(Weapon, "mousePos").magnitude, 3);
-        Assert.True(Get<Vector2>(Weapon, "mousePos").x > 0.8f);
+        Assert.Equal(1, Get<Vector2>(Weapon, "aimDirection").magnitude, 3);
+        Assert.True(Get<Vector2>(Weapon, "aimDirection").x > 0.8f);
     }
 
     [Fact]
