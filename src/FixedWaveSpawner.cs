@@ -153,7 +153,7 @@ public class FixedWaveSpawner : MonoBehaviour
         //Board the Queen!!
         if((currentWaveIndex + indexOffset + 1) % 3 == 0)
         {
-            tokens -= 10;
+            tokens -= queenCost;
 
             EnemyGroup queenGroup = new EnemyGroup();
             queenGroup.enemyPrefab = queenPrefab;
