@@ -144,6 +144,6 @@ public class EndScene : MonoBehaviour
         time.text = "+ " + Mathf.RoundToInt(timeNumb).ToString() + "s";
         health.text = "+ " + Mathf.RoundToInt(healthNumb).ToString() + "$";
         kills.text = "X " + Mathf.RoundToInt(killsNumb).ToString();
-        score.text = "" + Mathf.RoundToInt(scoreNumb).ToString();        
+        score.text = Mathf.RoundToInt(scoreNumb).ToString();        
     }
 }

@@ -31,11 +31,11 @@ public class HitText : MonoBehaviour
             Destroy(gameObject);
 
         // Fades linearly over the final dissapearTime seconds.
-        if ((lifeTime <= dissapearTime))
+        if (lifeTime <= dissapearTime)
             worldText.alpha = Mathf.Abs(lifeTime / dissapearTime);
 
         // The text faces away from the camera so it reads the right way round.
-        transform.rotation = Quaternion.LookRotation(-(cam.position - this.transform.position),Vector3.up);
+        transform.rotation = Quaternion.LookRotation(-(cam.position - transform.position),Vector3.up);
         lifeTime -= Time.deltaTime;
     }
 }

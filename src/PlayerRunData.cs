@@ -29,7 +29,7 @@ public class PlayerRunData : MonoBehaviour
         // The first copy survives scene loads and clears the stats; any later copy removes itself.
         if (instance == null)
         {
-            DontDestroyOnLoad(this.gameObject);
+            DontDestroyOnLoad(gameObject);
             ResetRun();
         }
         else
